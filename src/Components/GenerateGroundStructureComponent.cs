@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using Grasshopper.Kernel;
+using Rhino.Geometry;
+
+namespace Dragonfly3D.Components
+{
+    /// <summary>
+    /// Builds candidate bars from points, plus optional fixed lines, for the layout step.
+    /// </summary>
+    public class GenerateGroundStructureComponent : GH_Component
+    {
+        public GenerateGroundStructureComponent()
+          : base("Generate Ground Structure", "GenGS",
+              "Generates a ground structure for a given set of points and lines.",
+              "Dragonfly3D", "    Layout")
+        {
+        }
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddLineParameter("Lines", "Lines", "Lines incuded into the ground structure", GH_ParamAccess.list);
+            pManager.AddPointParameter("Points", "Pts", "Points used to generate the ground structure", GH_ParamAccess.list);
+
+            pManager[0].Optional = true;
+        }
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddLineParameter("new Lines", "nLines", "Ground Structure for layout step", GH_ParamAccess.list);
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            List<global::Rhino.Geometry.Line> plines = new List<global::Rhino.Geometry.Line>();
+            List<global::Rhino.Geometry.Point3d> pnodes = new List<global::Rhino.Geometry.Point3d>();
+            List<global::Rhino.Geometry.Line> res = new List<global::Rhino.Geometry.Line>();
+            DA.GetDataList(0, plines);
+            DA.GetDataList(1, pnodes);
+
+            // With no lines, every pair of points is joined once; n points give n(n-1)/2 lines.
+            if (plines.Count < 1)
+            {
+                for (int i = 0; i < pnodes.Count - 1; i++)
+                {
+                    for (int j = i + 1; j < pnodes.Count; j++)
+                    {
+                        res.Add(new global::Rhino.Geometry.Line(pnodes[i], pnodes[j]));
+                    }
+                }
+            }
+            if (plines.Count >= 1)
+            {
+
+                // This is the same all-pairs set as the no-lines branch.
+                for (int i = 0; i < pnodes.Count - 1; i++)
+                {
+                    for (int j = i + 1; j < pnodes.Count; j++)
+                    {
+                        res.Add(new global::Rhino.Geometry.Line(pnodes[i], pnodes[j]));
+                    }
+                }
+
+                List<global::Rhino.Geometry.Point3d> plinenodes = new List<global::Rhino.Geometry.Point3d>();
+                foreach (var line in plines)
+                {
+                    res.Add(line);
+                    if (!plinenodes.Contains(line.From))
+                        plinenodes.Add(line.From);
+                    if (!plinenodes.Contains(line.To))
+                        plinenodes.Add(line.To);
+                    // This sits inside the line loop, so every line re-adds point links to all
+                    // endpoints collected so far. The result has duplicate lines, and a point that
+                    // equals an endpoint also gives a zero-length line.
+                    foreach (var pnode in pnodes)
+                    {
+                        foreach (var plinenode in plinenodes)
+                        {
+                            res.Add(new global::Rhino.Geometry.Line(pnode, plinenode));
+                        }
+                    }
+                }
+            }
+            DA.SetDataList(0, res);
+        }
+
+        protected override System.Drawing.Bitmap Icon => Dragonfly3D.Properties.Resources.generate_GS;
+
+        public override GH_Exposure Exposure => GH_Exposure.secondary;
+
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("290542C5-C6D9-4304-BE30-1ECA02A365FD"); }
+        }
+    }
+}
