@@ -1,7 +1,6 @@
 using Dragonfly3D.BoundaryConditions;
 using Grasshopper;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using System;
 
