@@ -123,9 +123,6 @@ namespace Dragonfly3D.Components
                 {
                     structuralSystem.Solve(solver);
                     i++;
-                    // The model's own counter keeps running across passes, while i resets each
-                    // pass.
-                    structuralSystem.SystemData.Iterations++;
 
                     //update gradient value must be after solve
                     grad_value = structuralSystem.SystemData.G_global.L2Norm();
