@@ -166,10 +166,7 @@ namespace Dragonfly3D.Elements
             totalX += Nodes[0].Fx;
             totalY += Nodes[0].Fy;
             totalZ += Nodes[0].Fz;
-            var normF = (totalX * totalX + totalY * totalY + totalZ * totalZ).Sqrt();
-            // Squaring the root gives back the sum of squares, but Sqrt at zero residual makes
-            // derivatives NaN.
-            var eqNorm = normF * normF * 0.5;
+            var eqNorm = (totalX * totalX + totalY * totalY + totalZ * totalZ) * 0.5;
             return eqNorm;
             
         }

@@ -82,13 +82,9 @@ namespace Dragonfly3D.Elements
       var dy = x[1] - corrCurvePt.Y;
       var dz = x[2] - corrCurvePt.Z;
 
-      // Taking the square root and then squaring adds nothing; the value equals half the squared
-      // distance.
-      var distance = (dx*dx + dy*dy + dz*dz).Sqrt();
-
       // Half the squared distance to the curve, which is zero only when the node lies on the
       // curve.
-      return (distance * distance * 0.5);
+      return ((dx*dx + dy*dy + dz*dz) * 0.5);
     }
   }
 }

@@ -84,11 +84,9 @@ namespace Dragonfly3D.Elements
       var dy = x[1] - corSurfacePt.Y;
       var dz = x[2] - corSurfacePt.Z;
 
-      var distance = (dx*dx + dy*dy + dz*dz).Sqrt();
-
       // Half the squared distance to the surface, which is zero only when the node lies on the
       // surface.
-      return (distance * distance * 0.5);
+      return ((dx*dx + dy*dy + dz*dz) * 0.5);
     }
   }
 }
