@@ -41,7 +41,7 @@ namespace Grasshopper.Kernel
         public virtual string AssemblyVersion => "";
     }
 
-    public enum GH_LoadingInstruction { Proceed, Abort }
+    public enum GH_LoadingInstruction { Proceed }
 
     public abstract class GH_AssemblyPriority
     {
@@ -59,21 +59,15 @@ namespace Grasshopper.Kernel
     public class GH_Param
     {
         public GH_Component Owner { get; }
-        public string Name { get; }
-        public string NickName { get; }
-        public string Description { get; }
         public GH_ParamAccess Access { get; }
         public bool Optional { get; set; }
         public List<GH_Param> Sources { get; } = new();
         public List<object> PersistentData { get; } = new();
         public List<object> VolatileData { get; } = new();
 
-        internal GH_Param(GH_Component owner, string name, string nickName, string description, GH_ParamAccess access)
+        internal GH_Param(GH_Component owner, GH_ParamAccess access)
         {
             Owner = owner;
-            Name = name;
-            NickName = nickName;
-            Description = description;
             Access = access;
         }
 
@@ -110,33 +104,33 @@ namespace Grasshopper.Kernel
 
         public GH_Param this[int index] => parameters[index];
 
-        protected void Add(string name, string nickname, string description, GH_ParamAccess access, object defaultValue = null)
+        protected void Add(GH_ParamAccess access, object defaultValue = null)
         {
-            var param = new GH_Param(owner, name, nickname, description, access);
+            var param = new GH_Param(owner, access);
             if (defaultValue != null) param.PersistentData.Add(defaultValue);
             parameters.Add(param);
         }
 
-        public void AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
-        public void AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(name, nickname, description, access);
+        public void AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
+        public void AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(access);
     }
 
     public class GH_InputParamManager : GH_ParamManager
     {
         internal GH_InputParamManager(GH_Component owner, List<GH_Param> parameters) : base(owner, parameters) { }
 
-        public void AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => Add(name, nickname, description, access, @default);
-        public void AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) => Add(name, nickname, description, access, @default);
-        public void AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => Add(name, nickname, description, access, @default);
-        public void AddColourParameter(string name, string nickname, string description, GH_ParamAccess access, Color @default) => Add(name, nickname, description, access, @default);
+        public void AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => Add(access, @default);
+        public void AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) => Add(access, @default);
+        public void AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => Add(access, @default);
+        public void AddColourParameter(string name, string nickname, string description, GH_ParamAccess access, Color @default) => Add(access, @default);
     }
 
     public class GH_OutputParamManager : GH_ParamManager
@@ -231,8 +225,6 @@ namespace Grasshopper.Kernel
         protected GH_Component(string name, string nickname, string description, string category, string subCategory)
         {
             Name = name;
-            NickName = nickname;
-            Description = description;
             Category = category;
             SubCategory = subCategory;
             RegisterInputParams(new GH_InputParamManager(this, Params.Input));
@@ -240,8 +232,6 @@ namespace Grasshopper.Kernel
         }
 
         public string Name { get; }
-        public string NickName { get; }
-        public string Description { get; }
         public string Category { get; }
         public string SubCategory { get; }
         public GH_ComponentParamServer Params { get; } = new();
