@@ -1,6 +1,7 @@
 // Does the host's part, as Grasshopper would: loads the Dragonfly3D plug-in, then solves a layout
 // definition and a geometry definition fed from it on one stand-in document, wired as on a canvas.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,17 +17,18 @@ foreach (var type in types.Where(t => t.IsSubclassOf(typeof(GH_AssemblyPriority)
     ((GH_AssemblyPriority)Activator.CreateInstance(type)).PriorityLoad();
 var server = Instances.ComponentServer;
 Console.WriteLine($"Category icon {server.CategoryIcons["Dragonfly3D"].Size}, symbol '{server.CategorySymbols["Dragonfly3D"]}'");
-var componentTypes = types.Where(t => t.IsSubclassOf(typeof(GH_Component))).ToList();
-foreach (var type in componentTypes)
+var componentTypes = new Dictionary<string, Type>();
+foreach (var type in types.Where(t => t.IsSubclassOf(typeof(GH_Component))))
 {
     var c = (GH_Component)Activator.CreateInstance(type);
+    componentTypes.Add(c.Name, type);
     Console.WriteLine($"  {c.Name} ({c.Category} / {c.SubCategory.Trim()}, {c.Exposure}), icon {c.Icon_24x24.Width}x{c.Icon_24x24.Height}");
 }
 
 var doc = new GH_Document();
 GH_Component Add(string name)
 {
-    var c = componentTypes.Select(t => (GH_Component)Activator.CreateInstance(t)).Single(c => c.Name == name);
+    var c = (GH_Component)Activator.CreateInstance(componentTypes[name]);
     doc.AddObject(c);
     return c;
 }
