@@ -113,11 +113,12 @@ namespace Dragonfly3D.Tests
         {
             var doc = new GH_Document();
             var model = doc.Add<GeometryModelComponent>(null, null, null, false, true);
-            model.Wire(0, doc.Add<OnCurveComponent>(List(new Point3d(0.5, 0, 1), new Point3d(1.5, 0, -1)), new LineCurve(S1, S2)));
+            // The last point starts on the curve.
+            model.Wire(0, doc.Add<OnCurveComponent>(List(new Point3d(0.5, 0, 1), new Point3d(1.5, 0, -1), B), new LineCurve(S1, S2)));
             doc.Run(model);
 
             var points = model.Out<GeometryStrux>().Single().GetNodesAsPoints();
-            Assert.Equal(new[] { 0.5, 1.5 }, points.Select(p => Math.Round(p.X, 4)));
+            Assert.Equal(new[] { 0.5, 1.5, 1 }, points.Select(p => Math.Round(p.X, 4)));
             Assert.All(points, p => Assert.Equal(0, p.Z, 4));
         }
 
@@ -127,11 +128,12 @@ namespace Dragonfly3D.Tests
             var doc = new GH_Document();
             var model = doc.Add<GeometryModelComponent>(null, null, null, false, true);
             var plane = new PlaneSurface(new Point3d(0, 0, 2), new Vector3d(1, 0, 0), new Vector3d(0, 1, 0));
-            model.Wire(0, doc.Add<OnSurfaceComponent>(List(new Point3d(0.5, 0.5, 1), new Point3d(1, 2, -3)), plane));
+            // The last point starts on the surface.
+            model.Wire(0, doc.Add<OnSurfaceComponent>(List(new Point3d(0.5, 0.5, 1), new Point3d(1, 2, -3), new Point3d(3, 1, 2)), plane));
             doc.Run(model);
 
             var points = model.Out<GeometryStrux>().Single().GetNodesAsPoints();
-            Assert.Equal(new[] { 0.5, 1 }, points.Select(p => Math.Round(p.X, 4)));
+            Assert.Equal(new[] { 0.5, 1, 3 }, points.Select(p => Math.Round(p.X, 4)));
             Assert.All(points, p => Assert.Equal(2, p.Z, 4));
         }
 
@@ -168,6 +170,11 @@ namespace Dragonfly3D.Tests
             var given = new Line(new Point3d(5, 0, 0), new Point3d(6, 0, 0));
             var lines = Solve<GenerateGroundStructureComponent>(given, List(S1, B)).Out<Line>();
             Assert.Equal(new[] { new Line(S1, B), given, new Line(S1, given.From), new Line(S1, given.To), new Line(B, given.From), new Line(B, given.To) }, lines);
+
+            // Two joined lines and a point at one of their ends: one link from each point to each
+            // other end.
+            var joined = Solve<GenerateGroundStructureComponent>(List(new Line(S1, B), new Line(B, S2)), List(A, S1)).Out<Line>();
+            Assert.Equal(new[] { new Line(A, S1), new Line(S1, B), new Line(B, S2), new Line(A, S1), new Line(A, B), new Line(A, S2), new Line(S1, B), new Line(S1, S2) }, joined);
         }
 
         [Fact]
@@ -186,14 +193,15 @@ namespace Dragonfly3D.Tests
         [Fact]
         public void ForceBoundsKeepTheLayoutForcesWithinThem()
         {
-            // Each bound in turn holds the forces away from the optimum, where they are -0.7071 and 1.
-            foreach (var (upper, lower) in new[] { (10.0, -0.6), (0.6, -10.0) })
+            // Each bound in turn holds the forces away from the optimum, where they are -0.7071 and 1;
+            // a bound left empty is open.
+            foreach (var (upper, lower) in new (double?, double?)[] { (10.0, -0.6), (0.6, null) })
             {
                 var doc = new GH_Document();
                 var model = doc.Layout(doc.Add<LengthBoundsComponent>(1.5, 0.0), doc.Add<ForceBoundsComponent>(upper, lower));
                 doc.NewSolution(false);
 
-                Assert.All(model.Out<LayoutStrux>().Single().GetBarForces(), f => Assert.InRange(f, lower - 1e-9, upper + 1e-9));
+                Assert.All(model.Out<LayoutStrux>().Single().GetBarForces(), f => Assert.InRange(f, (lower ?? double.NegativeInfinity) - 1e-9, upper.Value + 1e-9));
                 Assert.True(model.Out<double>(1).Single() > 3);
             }
         }

@@ -68,21 +68,41 @@ namespace Dragonfly3D.Tests
 
             var equilibrium = new LayoutEquilibrium(new List<Line> { new(S1, A), new(B, A), new(A, S1) });
             Assert.Equal((3, 2), (equilibrium.Nodes.Count, equilibrium.Bars.Count));
+            // Each model is set up, and its conditions applied, twice over with the same input.
             var layout = new LayoutStrux();
-            layout.AddElements(new List<LayoutElement> { equilibrium, new LayoutEquilibrium(new List<Line> { new(A, B) }) });
+            var layoutElements = new List<LayoutElement> { equilibrium, new LayoutEquilibrium(new List<Line> { new(A, B) }) };
+            layout.AddElements(layoutElements);
+            layout.AddElements(layoutElements);
+            layout.ApplyBCs(bcs);
             layout.ApplyBCs(bcs);
             Assert.Equal((3, 2), (layout.Nodes.Count, layout.Bars.Count));
 
             var geometry = new GeometryStrux();
-            geometry.AddElements(new List<GeometryElement> { new StaticActionAD(new List<Bar> { new(new Node(S1), new Node(A)), new(new Node(B), new Node(A)) }), new LengthAD(new Line(A, B), 1), new StaticActionAD(new List<Bar> { new(new Node(A), new Node(S1)) }) });
+            var geometryElements = new List<GeometryElement> { new StaticActionAD(new List<Bar> { new(new Node(S1), new Node(A)), new(new Node(B), new Node(A)) }), new LengthAD(new Line(A, B), 1), new StaticActionAD(new List<Bar> { new(new Node(A), new Node(S1)) }) };
+            geometry.AddElements(geometryElements);
+            geometry.AddElements(geometryElements);
+            geometry.ApplyBCs(bcs);
             geometry.ApplyBCs(bcs);
             Assert.Equal((3, 2, 11), (geometry.Nodes.Count, geometry.Bars.Count, geometry.Variables.Count));
+            // The reversed bar of the last element is the model's, with its force variable.
+            Assert.All(geometry.Elements.SelectMany(e => e.Variables), v => Assert.Same(v, geometry.Variables[v.Id_global]));
 
-            foreach (var (loads, supports) in new[] { (layout.Loads, layout.Supports), (geometry.Loads, geometry.Supports) })
+            foreach (var (strux, loads, supports) in new (Strux, List<Node>, List<Node>)[] { (layout, layout.Loads, layout.Supports), (geometry, geometry.Loads, geometry.Supports) })
             {
-                Assert.All(loads, n => Assert.Equal((A, -3.0), (n.ToPoint, n.Fz)));
+                Assert.Equal((A, -3.0), (loads.Single().ToPoint, loads.Single().Fz));
+                Assert.Equal(-3.0, strux.GetResidualAtNode(loads.Single()).Last().Z);
                 Assert.Equal(new[] { true, false, true }, supports.Single().Fix);
             }
+        }
+
+        [Fact]
+        public void AClonedBarResetsToItsInitialForceAlongTheSameDirection()
+        {
+            var bar = new Bar(new Node(S1), new Node(A), 2);
+            var clone = bar.Clone();
+            clone.Nx.Value = 5;
+            clone.Reset();
+            Assert.Equal((2.0, bar.Direction), (clone.Nx.Value, clone.Direction));
         }
 
         [Fact]

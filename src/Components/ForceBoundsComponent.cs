@@ -19,6 +19,9 @@ namespace Dragonfly3D.Components
         {
             pManager.AddNumberParameter("Upper Bound", "UB", "Maximum allowed bar force", GH_ParamAccess.item);
             pManager.AddNumberParameter("Lower Bound", "LB", "Minimum allowed bar force", GH_ParamAccess.item);
+
+            pManager[0].Optional = true;
+            pManager[1].Optional = true;
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)

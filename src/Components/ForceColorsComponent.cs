@@ -45,12 +45,11 @@ namespace Dragonfly3D.Components
             List<Color> colors = new List<Color>();
             foreach (double f in forces)
             {
-                // Forces within 1e-7 of zero count as null bars. Only one of the three tests can
-                // hold for a given value. A NaN force fails all three and adds no colour, which
-                // shifts the colours after it.
+                // Forces within 1e-7 of zero count as null bars. Exactly one of the three tests
+                // holds for a given value; a NaN force gets the null colour.
                 if (f <= -0.0000001) colors.Add(cColor);
                 if (f >= 0.0000001) colors.Add(tColor);
-                if (-0.0000001 < f && f < 0.0000001) colors.Add(nullColor);
+                if (!(f <= -0.0000001 || f >= 0.0000001)) colors.Add(nullColor);
             }
             DA.SetDataList(0, colors);
         }

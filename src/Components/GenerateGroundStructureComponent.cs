@@ -69,15 +69,15 @@ namespace Dragonfly3D.Components
                         plinenodes.Add(line.From);
                     if (!plinenodes.Contains(line.To))
                         plinenodes.Add(line.To);
-                    // This sits inside the line loop, so every line re-adds point links to all
-                    // endpoints collected so far. The result has duplicate lines, and a point that
-                    // equals an endpoint also gives a zero-length line.
-                    foreach (var pnode in pnodes)
+                }
+                // Each point is linked once to every distinct endpoint, except an endpoint at the
+                // point itself.
+                foreach (var pnode in pnodes)
+                {
+                    foreach (var plinenode in plinenodes)
                     {
-                        foreach (var plinenode in plinenodes)
-                        {
+                        if (pnode != plinenode)
                             res.Add(new global::Rhino.Geometry.Line(pnode, plinenode));
-                        }
                     }
                 }
             }

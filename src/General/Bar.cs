@@ -88,13 +88,17 @@ namespace Dragonfly3D.General
 
     public Bar Clone()
     {
-      // Direction, Normal, the direction cosines and InitialAxialForce are not copied, so a clone
-      // keeps a zero Direction and Reset sets its force to zero.
       return new Bar()
       {
         From = From.Clone(),
         To = To.Clone(),
         Nx = Nx.Clone(),
+        InitialAxialForce = InitialAxialForce,
+        Direction = Direction,
+        Normal = Normal,
+        CosX = CosX,
+        CosY = CosY,
+        CosZ = CosZ,
         Name = Name,
         Index = Index
       };
@@ -162,7 +166,7 @@ namespace Dragonfly3D.General
     private void SetNormal()
     {
       // Keeps Normal from lying along the bar when the bar points exactly along the Z axis.
-      if (Direction == Normal) Normal = Vector3d.YAxis;
+      if (Direction == Normal || Direction * -1 == Normal) Normal = Vector3d.YAxis;
     }
 
   }

@@ -68,9 +68,11 @@ namespace Dragonfly3D.General
         }
         public void ApplyBCs(HashSet<IBoundaryCondition> bcs)
         {
-            // Loads are summed into the node, so applying the same set twice doubles them; Loads
-            // and Supports are not cleared here and keep growing.
+            // Loads are summed into the node, once per call: an earlier call's loads are taken off
+            // and its lists cleared first.
             BCs = bcs;
+            foreach (var n in Loads) n.F = new double[3];
+            Loads.Clear(); Supports.Clear();
             foreach (var bc in BCs)
             {
                 if (bc is Load point)
@@ -82,7 +84,7 @@ namespace Dragonfly3D.General
                         load.Fx += point.PointLoad.Fx;
                         load.Fy += point.PointLoad.Fy;
                         load.Fz += point.PointLoad.Fz;
-                        Loads.Add(load);
+                        if (!Loads.Contains(load)) Loads.Add(load);
                     }
                 }
 
@@ -93,7 +95,7 @@ namespace Dragonfly3D.General
                         nd.FixTx = support.SupportNode.FixTx;
                         nd.FixTy = support.SupportNode.FixTy;
                         nd.FixTz = support.SupportNode.FixTz;
-                        Supports.Add(nd);
+                        if (!Supports.Contains(nd)) Supports.Add(nd);
                     }
                 }
             }
@@ -272,10 +274,9 @@ namespace Dragonfly3D.General
                 }
                 for (int i = 0; i < e.Bars.Count; i++)
                 {
-                    // Only the element's own orientation is looked up, so a bar stored the other
-                    // way round is not replaced.
+                    // A bar stored the other way round is found by its reversed key.
                     var key = (e.Bars[i].From.ToPoint, e.Bars[i].To.ToPoint);
-                    if (BarDict.TryGetValue(key, out var b))
+                    if (BarDict.TryGetValue(key, out var b) || BarDict.TryGetValue((key.Item2, key.Item1), out b))
                     {
                         e.Bars[i] = b;
                     }
@@ -288,6 +289,8 @@ namespace Dragonfly3D.General
         {
             foreach (var nd in Nodes)
             {
+                // Entries from an earlier AddElements with the same elements are dropped first.
+                nd.ConnectedBars.Clear();
                 foreach (var br in Bars)
                 {
                     // Sign is -1 where the bar starts at the node and +1 where it ends there; a

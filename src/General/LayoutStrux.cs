@@ -79,9 +79,11 @@ namespace Dragonfly3D.General
         }
         public void ApplyBCs(HashSet<IBoundaryCondition> bcs)
         {
-            // Loads are added to the node's existing force, so applying the same set twice doubles
-            // them; Loads and Supports are not cleared.
+            // Loads are added to the node's force, once per call: an earlier call's loads are taken
+            // off and its lists cleared first.
             BCs = bcs;
+            foreach (var n in Loads) n.F = new double[3];
+            Loads.Clear(); Supports.Clear();
             foreach (var bc in BCs)
             {
                 if(bc is Load point)
@@ -91,7 +93,7 @@ namespace Dragonfly3D.General
                         load.Fx += point.PointLoad.Fx;
                         load.Fy += point.PointLoad.Fy;
                         load.Fz += point.PointLoad.Fz;
-                        Loads.Add(load);   
+                        if (!Loads.Contains(load)) Loads.Add(load);
                     }
                 }
         
@@ -102,7 +104,7 @@ namespace Dragonfly3D.General
                         nd.FixTx = support.SupportNode.FixTx;
                         nd.FixTy = support.SupportNode.FixTy;
                         nd.FixTz = support.SupportNode.FixTz;
-                        Supports.Add(nd);
+                        if (!Supports.Contains(nd)) Supports.Add(nd);
                     }
                 }
             }
@@ -182,6 +184,8 @@ namespace Dragonfly3D.General
         {
             foreach (var nd in Nodes)
             {
+                // Entries from an earlier AddElements with the same elements are dropped first.
+                nd.ConnectedBars.Clear();
                 foreach (var br in Bars)
                 {
                     // Sign is -1 where the bar starts at the node and +1 where it ends there.

@@ -33,10 +33,10 @@ namespace Dragonfly3D.Solvers
                 element.AddConstraintOrObjective(this, System);
 
             SolverModel.SetSolverSpecificParametersAsString(@"
-                                                            lp_primal_feasibility_tolerance=1e-7
-                                                            lp_presolve=true
-                                                            lp_scaling=true
-                                                            max_time_in_seconds=30
+                                                            primal_feasibility_tolerance: 1e-7
+                                                            use_preprocessing: true
+                                                            use_scaling: true
+                                                            max_time_in_seconds: 30
                                                             ");
             var resultStatus = SolverModel.Solve();
             if (resultStatus == Google.OrTools.LinearSolver.Solver.ResultStatus.OPTIMAL)
