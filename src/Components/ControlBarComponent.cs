@@ -31,7 +31,7 @@ namespace Dragonfly3D.Components
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            global::Rhino.Geometry.Line mline = new global::Rhino.Geometry.Line();
+            Line mline = new Line();
             Double initForce = new Double();
             Boolean activation = new bool();
 

@@ -35,7 +35,7 @@ namespace Dragonfly3D.Components
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            global::Dragonfly3D.General.Strux structure = null;
+            Strux structure = null;
             DA.GetData(0, ref structure);
 
             // Layout models drop null bars and null forces, so lines and forces stay index-aligned

@@ -31,7 +31,7 @@ namespace Dragonfly3D.Components
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            global::Dragonfly3D.General.Strux structure = null;
+            Strux structure = null;
             Point3d point = new Point3d();
             DA.GetData(0, ref structure);
             DA.GetData(1, ref point);

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
+using Dragonfly3D.Elements;
+using Dragonfly3D.General;
 
 
 namespace Dragonfly3D.Components
@@ -31,18 +33,18 @@ namespace Dragonfly3D.Components
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<global::Dragonfly3D.Elements.EquilibriumAD> target = new List<global::Dragonfly3D.Elements.EquilibriumAD>();
-            List<global::Rhino.Geometry.Line> plines = new List<Line>();
+            List<EquilibriumAD> target = new List<EquilibriumAD>();
+            List<Line> plines = new List<Line>();
             List<Double> forces = new List<Double>();
             if (!DA.GetDataList(0, plines))
                 return;
             if (!DA.GetDataList(1, forces))
                 return;
 
-            List<global::Dragonfly3D.General.Bar> bars = new List<global::Dragonfly3D.General.Bar>();
+            List<Bar> bars = new List<Bar>();
             // Nodes are keyed by exact Point3d equality, so endpoints that differ by any tolerance
             // become separate nodes.
-            Dictionary<global::Rhino.Geometry.Point3d, global::Dragonfly3D.General.Node> nodes = new Dictionary<global::Rhino.Geometry.Point3d, global::Dragonfly3D.General.Node>();
+            Dictionary<Point3d, Node> nodes = new Dictionary<Point3d, Node>();
             for (int i = 0; i < plines.Count; i++)
             {
                 // When there are fewer forces than lines, the last force is reused. Example: 4
@@ -51,24 +53,24 @@ namespace Dragonfly3D.Components
                 var from = plines[i].From;
                 var to = plines[i].To;
                 if (!nodes.ContainsKey(from))
-                    nodes[from] = new global::Dragonfly3D.General.Node(from);
+                    nodes[from] = new Node(from);
                 if (!nodes.ContainsKey(to))
-                    nodes[to] = new global::Dragonfly3D.General.Node(to);
-                global::Dragonfly3D.General.Bar b = new global::Dragonfly3D.General.Bar(nodes[from], nodes[to], forces[ind]);
+                    nodes[to] = new Node(to);
+                Bar b = new Bar(nodes[from], nodes[to], forces[ind]);
                 bars.Add(b);
             }
 
-            foreach (global::Dragonfly3D.General.Node node in nodes.Values)
+            foreach (Node node in nodes.Values)
             {
-                List<global::Dragonfly3D.General.Bar> nodebars = new List<global::Dragonfly3D.General.Bar>();
-                foreach (global::Dragonfly3D.General.Bar b in bars)
+                List<Bar> nodebars = new List<Bar>();
+                foreach (Bar b in bars)
                 {
                     // Each node's bars are found again by exact point comparison; this scans every
                     // bar for every node.
                     if (node.ToPoint == b.From.ToPoint || node.ToPoint == b.To.ToPoint)
                         nodebars.Add(b);
                 }
-                target.Add(new global::Dragonfly3D.Elements.EquilibriumAD(node, nodebars));
+                target.Add(new EquilibriumAD(node, nodebars));
             }
 
             DA.SetDataList(0, target);

@@ -32,9 +32,9 @@ namespace Dragonfly3D.Components
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<global::Rhino.Geometry.Line> plines = new List<global::Rhino.Geometry.Line>();
-            List<global::Rhino.Geometry.Point3d> pnodes = new List<global::Rhino.Geometry.Point3d>();
-            List<global::Rhino.Geometry.Line> res = new List<global::Rhino.Geometry.Line>();
+            List<Line> plines = new List<Line>();
+            List<Point3d> pnodes = new List<Point3d>();
+            List<Line> res = new List<Line>();
             DA.GetDataList(0, plines);
             DA.GetDataList(1, pnodes);
 
@@ -45,7 +45,7 @@ namespace Dragonfly3D.Components
                 {
                     for (int j = i + 1; j < pnodes.Count; j++)
                     {
-                        res.Add(new global::Rhino.Geometry.Line(pnodes[i], pnodes[j]));
+                        res.Add(new Line(pnodes[i], pnodes[j]));
                     }
                 }
             }
@@ -57,11 +57,11 @@ namespace Dragonfly3D.Components
                 {
                     for (int j = i + 1; j < pnodes.Count; j++)
                     {
-                        res.Add(new global::Rhino.Geometry.Line(pnodes[i], pnodes[j]));
+                        res.Add(new Line(pnodes[i], pnodes[j]));
                     }
                 }
 
-                List<global::Rhino.Geometry.Point3d> plinenodes = new List<global::Rhino.Geometry.Point3d>();
+                List<Point3d> plinenodes = new List<Point3d>();
                 foreach (var line in plines)
                 {
                     res.Add(line);
@@ -77,7 +77,7 @@ namespace Dragonfly3D.Components
                     foreach (var plinenode in plinenodes)
                     {
                         if (pnode != plinenode)
-                            res.Add(new global::Rhino.Geometry.Line(pnode, plinenode));
+                            res.Add(new Line(pnode, plinenode));
                     }
                 }
             }

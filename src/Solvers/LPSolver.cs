@@ -12,7 +12,7 @@ namespace Dragonfly3D.Solvers
     public class LPSolver
     {
         public LayoutStrux System { get; private set; }
-        public global::Google.OrTools.LinearSolver.Solver SolverModel { get; private set; }
+        public Google.OrTools.LinearSolver.Solver SolverModel { get; private set; }
         public double ObjectiveValue { get; private set; }
         public long Iterations { get; private set; }
         public long Time { get; private set; }
