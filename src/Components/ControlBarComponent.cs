@@ -32,8 +32,8 @@ namespace Dragonfly3D.Components
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             Line mline = new Line();
-            Double initForce = new Double();
-            Boolean activation = new bool();
+            Double initForce = 0;
+            Boolean activation = false;
 
             // GetData return values are ignored, so a missing line or force leaves the default
             // empty line or zero force in the control.

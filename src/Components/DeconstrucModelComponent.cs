@@ -40,25 +40,23 @@ namespace Dragonfly3D.Components
 
             // Layout models drop null bars and null forces, so lines and forces stay index-aligned
             // with each other only after both filters.
-            if ((structure as LayoutStrux) != null)
+            if (structure is LayoutStrux layoutStrux)
             {
-                LayoutStrux mystruct = (LayoutStrux)structure;
-                DA.SetDataList(0, mystruct.GetBarsAsLinesWithoutNullBars());
-                DA.SetDataList(1, mystruct.GetNodesAsPoints());
-                DA.SetDataList(2, mystruct.GetBarForcesWithoutNullForces());
-                DA.SetDataList(3, mystruct.GetLoadPts());
-                DA.SetDataList(4, mystruct.GetSupportPts());
+                DA.SetDataList(0, layoutStrux.GetBarsAsLinesWithoutNullBars());
+                DA.SetDataList(1, layoutStrux.GetNodesAsPoints());
+                DA.SetDataList(2, layoutStrux.GetBarForcesWithoutNullForces());
+                DA.SetDataList(3, layoutStrux.GetLoadPts());
+                DA.SetDataList(4, layoutStrux.GetSupportPts());
             }
 
             // Geometry models output every bar and force unfiltered.
-            if ((structure as GeometryStrux) != null)
+            if (structure is GeometryStrux geometryStrux)
             {
-                GeometryStrux mystruct = (GeometryStrux)structure;
-                DA.SetDataList(0, mystruct.GetBarsAsLines());
-                DA.SetDataList(1, mystruct.GetNodesAsPoints());
-                DA.SetDataList(2, mystruct.GetBarForces());
-                DA.SetDataList(3, mystruct.GetLoadPts());
-                DA.SetDataList(4, mystruct.GetSupportPts());
+                DA.SetDataList(0, geometryStrux.GetBarsAsLines());
+                DA.SetDataList(1, geometryStrux.GetNodesAsPoints());
+                DA.SetDataList(2, geometryStrux.GetBarForces());
+                DA.SetDataList(3, geometryStrux.GetLoadPts());
+                DA.SetDataList(4, geometryStrux.GetSupportPts());
             }
         }
 

@@ -126,9 +126,7 @@ namespace Dragonfly3D.Elements
         var length = (dx*dx + dy*dy + dz*dz).Sqrt();
         // Each term is bar length times absolute force. Abs has no derivative at zero force, so
         // gradient and Hessian there depend on how Abs handles it.
-        var temp = length * x[Nodes.Count*3 + i].Abs();
-
-        function += temp; 
+        function += length * x[Nodes.Count*3 + i].Abs();
       }
         
 

@@ -41,13 +41,11 @@ namespace Dragonfly3D.Solvers
             var resultStatus = SolverModel.Solve();
             if (resultStatus == Google.OrTools.LinearSolver.Solver.ResultStatus.OPTIMAL)
             {
-                int i = 0;
                 foreach (var bar in System.Bars)
                 {
                     // Bar.Index must match the order of Bars used to create the variables.
                     bar.Area = Areas[bar.Index].SolutionValue();
                     bar.Nx.Value = Forces[bar.Index].SolutionValue();
-                    i++;
                 }
                 ObjectiveValue = SolverModel.Objective().Value();
                 Iterations = SolverModel.Iterations();
