@@ -43,9 +43,9 @@ namespace Dragonfly3D.Components
 
             // The bar is built from the line alone, so it gets fresh end nodes rather than nodes
             // shared with any model.
-            Dragonfly3D.VariableControl.BarVariables controlStuff = new Dragonfly3D.VariableControl.BarVariables(new Dragonfly3D.General.Bar(mline), initForce, activation);
+            Dragonfly3D.VariableControl.BarVariables barVariables = new Dragonfly3D.VariableControl.BarVariables(new Dragonfly3D.General.Bar(mline), initForce, activation);
 
-            DA.SetData(0, controlStuff);
+            DA.SetData(0, barVariables);
         }
 
         public override GH_Exposure Exposure => GH_Exposure.secondary;

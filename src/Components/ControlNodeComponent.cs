@@ -33,8 +33,8 @@ namespace Dragonfly3D.Components
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             Point3d pt = new Point3d();
-            // These start true to match the input defaults; with the defaults every axis stays
-            // free to move.
+            // These start true to match the input defaults; with the defaults every axis is
+            // fixed.
             Boolean xdof = true;
             Boolean ydof = true;
             Boolean zdof = true;
@@ -45,9 +45,9 @@ namespace Dragonfly3D.Components
             DA.GetData(3, ref zdof);
 
             // Flags are passed in X, Y, Z order, which must match the NodeVariables constructor.
-            Dragonfly3D.VariableControl.NodeVariables controlStuff = new Dragonfly3D.VariableControl.NodeVariables(pt, xdof, ydof, zdof);
+            Dragonfly3D.VariableControl.NodeVariables nodeVariables = new Dragonfly3D.VariableControl.NodeVariables(pt, xdof, ydof, zdof);
 
-            DA.SetData(0, controlStuff);
+            DA.SetData(0, nodeVariables);
         }
 
         public override GH_Exposure Exposure => GH_Exposure.secondary;

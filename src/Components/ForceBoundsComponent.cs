@@ -39,9 +39,9 @@ namespace Dragonfly3D.Components
             DA.GetData(1, ref forceLB);
 
             // The constructor takes the lower bound first, the reverse of the input order.
-            Dragonfly3D.Elements.ForceBounds controlStuff = new Dragonfly3D.Elements.ForceBounds(forceLB, forceUB);
+            Dragonfly3D.Elements.ForceBounds forceBounds = new Dragonfly3D.Elements.ForceBounds(forceLB, forceUB);
 
-            DA.SetData(0, controlStuff);
+            DA.SetData(0, forceBounds);
         }
 
         protected override System.Drawing.Bitmap Icon => Dragonfly3D.Properties.Resources.force_bound;

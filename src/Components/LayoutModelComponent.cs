@@ -82,14 +82,14 @@ namespace Dragonfly3D.Components
             layoutTruss.AddElements(layoutElements);
             layoutTruss.ApplyBCs(initialBCsHash);
 
-            var themeSolver = new LPSolver(layoutTruss);
+            var lpSolver = new LPSolver(layoutTruss);
 
             // ObjectiveValue is read only after Solve has run.
-            themeSolver.Solve();
+            lpSolver.Solve();
 
             // Set the values of the data access
             DA.SetData(0, layoutTruss);
-            DA.SetData(1, themeSolver.ObjectiveValue);
+            DA.SetData(1, lpSolver.ObjectiveValue);
             DA.SetDataList(2, layoutTruss.GetBarsAsLines());
         }
 
