@@ -82,8 +82,8 @@ namespace Dragonfly3D.Components
             HashSet<IVariableControl> variableControlsHashSet = new HashSet<IVariableControl>(variableControls);
             HashSet<IBoundaryCondition> boundaryConditionsHashSet = new HashSet<IBoundaryCondition>(boundaryConditions);
 
-            // Runs on the incoming elements before they are cloned, so the clones carry whatever
-            // support data this sets.
+            // Runs on the incoming elements before they are cloned, dropping the equilibrium
+            // targets at supported nodes.
             Utilities.ApplyGeoSupports(boundaryConditionsHashSet, geoElements);
 
             // The model works on clones so iterating never alters the upstream element objects.

@@ -30,7 +30,7 @@ namespace Dragonfly3D.Elements
     }
 
     /// <summary>
-    /// This adds no constraint to the solver, so the bounds have no effect on the result.
+    /// This adds no constraint to the solver: the Layout Model filters the lines by these bounds.
     /// </summary>
     public override void AddConstraintOrObjective(LPSolver lpSolver, LayoutStrux str)
     {

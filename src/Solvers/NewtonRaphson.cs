@@ -8,8 +8,8 @@ using System.Threading.Tasks;
 namespace Dragonfly3D.Solvers
 {
     /// <summary>
-    /// Solver to find iteratively a numerical solution for non-linear system of equations 1^J = 0,
-    /// such as a TensionStrux.
+    /// Solver to find iteratively a numerical solution for non-linear system of equations ∇J = 0,
+    /// such as a GeometryStrux.
     /// </summary>
     public class NewtonRaphson : ISolver
     {
