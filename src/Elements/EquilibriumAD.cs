@@ -84,7 +84,7 @@ namespace Dragonfly3D.Elements
 
             var x = PhantomDiff.Variables(variables);
 
-            var res = HelpFunc0(x);
+            var res = HelpFunc(x);
 
             F_element = res.Value;
             G_element = res.Gradient.ToArray();
@@ -135,7 +135,7 @@ namespace Dragonfly3D.Elements
         /// <summary>
         /// Energy ½‖Σ Nᵢ·eᵢ + F‖², zero exactly when node forces balance the load.
         /// </summary>
-        private PhantomDiff HelpFunc0(PhantomDiff[] x)
+        private PhantomDiff HelpFunc(PhantomDiff[] x)
         {
             
             var totalX = new PhantomDiff(0, x.Length);
